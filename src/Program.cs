@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace CopyMT
+{
+
+
+    class Program
+    {
+
+        static async Task Main(string[] args)
+        {
+
+            String orgPath = @"C:\Users\user\AppData\Roaming\MetaQuotes\Terminal\082F53F5881F3D6022DF806C3D307B50\MQL4\Files";
+
+
+            if (args.Length == 0)
+            {
+                Console.WriteLine("No args");
+            }
+            // Exactly four arguments mean a web send and never a copy. Any failure there is
+            // swallowed, so the process still exits normally.
+            if (args.Length == 4)
+            {
+                try
+                {
+                    await SendData(args);
+
+                }
+                catch (Exception)
+                {
+
+                }
+
+                return;
+
+            }
+
+            if (args.Length == 1)
+            {
+                orgPath = args[0];
+
+            }
+            string dir1 = Path.GetDirectoryName(orgPath);
+            // Goes up two levels from dir1, the MQL4 or MQL5 folder, to reach the folder that
+            // holds every terminal instance, so the search below covers both versions.
+            string dirTerminal = Path.GetDirectoryName(Path.GetDirectoryName(dir1));
+            String MQL = "";
+            String filename = "";
+            // An MQL5 source copies parent.txt into MQL4 folders, and an MQL4 source copies
+            // child.txt into MQL5 folders. Any other folder name leaves both empty, and the search
+            // then matches nothing or nearly everything.
+            if (Path.GetFileName(dir1) == "MQL5") { MQL = "MQL4"; filename = "parent.txt"; }
+            if (Path.GetFileName(dir1) == "MQL4") { MQL = "MQL5"; filename = "child.txt"; }
+
+            string[] parentfiles = Directory.GetFiles(orgPath, filename);
+            if (parentfiles.Length == 0) return;
+            int newParentRow = ReadFile(parentfiles[0]);
+            string[] dirs = Directory.GetDirectories(dirTerminal, MQL, System.IO.SearchOption.AllDirectories);
+            foreach (String d in dirs)
+            {
+
+                if (!Directory.Exists(d + @"\Files")) { continue; }
+                Console.WriteLine(" Path " + MQL + " " + d + "  copy  " + filename);
+                String desFile = d + @"\Files\" + filename;
+                if (File.Exists(desFile))
+                {
+
+                    // Files are compared only by line count. An unreadable target counts as -1, so
+                    // it is always replaced, while a file with equal count but other content is
+                    // kept.
+                    if (ReadFile(desFile) != newParentRow)
+                    {
+                        // File.Copy without overwrite throws if the target exists, so the old file
+                        // has to be deleted first.
+                        File.Delete(desFile);
+                        File.Copy(parentfiles[0], desFile);
+                    }
+
+                }
+                else
+                {    File.Copy(parentfiles[0], desFile);   }
+
+            }
+
+        }
+        static int ReadFile(String path)
+        {
+            List<String> rs = new List<String>();
+            try
+            {
+                StreamReader _reader = new StreamReader(path);
+                String _dbData = _reader.ReadLine();
+                while (_dbData != null)
+                {
+                    rs.Add(_dbData);
+                    _dbData = _reader.ReadLine();
+
+                }
+                _reader.Close();
+            }
+            catch (Exception)
+            {
+                // -1 can never equal a real count, which makes a failed read differ from any
+                // readable file.
+                return -1;
+            }
+            return rs.Count;
+
+        }
+        static async Task<String> SendData(String[] args)
+        {
+            if (args.Length != 4) return "";
+            // Spaces are stripped but nothing is URL-encoded, so '&' or '=' in an argument splits
+            // the query.
+            String para1 = args[0].Replace(" ", "");
+            String para2 = args[1].Replace(" ", "");
+            String para3 = args[2].Replace(" ", "");
+            String para4 = args[3].Replace(" ", "");
+            String url = "https://signals.example/Comments/Setdata?title=" + para1 + "&content1=" + para2 + "&content2=" + para3 + "&content3=" + para4;
+            var handler = new HttpClientHandler();
+            var httpClient = new HttpClient(handler);
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11
+            | SecurityProtocolType.Tls12;
+
+            var response = await httpClient.GetStringAsync(new Uri(url));
+
+
+            Console.WriteLine("url=" + url);
+
+            // Waits for Enter, so an unattended run blocks here after sending.
+            Console.ReadLine();
+            return response;
+
+
+        }
+
+    }
+
+}
