@@ -121,7 +121,7 @@ namespace CopyMT
             String para2 = args[1].Replace(" ", "");
             String para3 = args[2].Replace(" ", "");
             String para4 = args[3].Replace(" ", "");
-            String url = "https://signals.example/Comments/Setdata?title=" + para1 + "&content1=" + para2 + "&content2=" + para3 + "&content3=" + para4;
+            String url = (Environment.GetEnvironmentVariable("SIGNALS_URL") ?? "https://signals.example") + "/Comments/Setdata?title=" + para1 + "&content1=" + para2 + "&content2=" + para3 + "&content3=" + para4;
             var handler = new HttpClientHandler();
             var httpClient = new HttpClient(handler);
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11
