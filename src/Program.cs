@@ -115,13 +115,12 @@ namespace CopyMT
         static async Task<String> SendData(String[] args)
         {
             if (args.Length != 4) return "";
-            // Spaces are stripped but nothing is URL-encoded, so '&' or '=' in an argument splits
-            // the query.
+            // Spaces are stripped and each value is URL-encoded, so '&' or '=' stays in its field.
             String para1 = args[0].Replace(" ", "");
             String para2 = args[1].Replace(" ", "");
             String para3 = args[2].Replace(" ", "");
             String para4 = args[3].Replace(" ", "");
-            String url = (Environment.GetEnvironmentVariable("SIGNALS_URL") ?? "https://signals.example") + "/Comments/Setdata?title=" + para1 + "&content1=" + para2 + "&content2=" + para3 + "&content3=" + para4;
+            String url = (Environment.GetEnvironmentVariable("SIGNALS_URL") ?? "https://signals.example") + "/Comments/Setdata?title=" + Uri.EscapeDataString(para1) + "&content1=" + Uri.EscapeDataString(para2) + "&content2=" + Uri.EscapeDataString(para3) + "&content3=" + Uri.EscapeDataString(para4);
             var handler = new HttpClientHandler();
             var httpClient = new HttpClient(handler);
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11
@@ -132,8 +131,8 @@ namespace CopyMT
 
             Console.WriteLine("url=" + url);
 
-            // Waits for Enter, so an unattended run blocks here after sending.
-            Console.ReadLine();
+            // Waits for Enter only at a console, so an unattended run with redirected input ends.
+            if (!Console.IsInputRedirected) Console.ReadLine();
             return response;
 
 

@@ -43,8 +43,11 @@ p=$(port)
 python3 stubs/signals_server.py $p $tmp/signals.txt 2> /dev/null &
 stub=$!
 for i in $(seq 50); do (exec 3<> /dev/tcp/127.0.0.1/$p) 2> /dev/null && break; sleep 0.1; done
-out=$(SIGNALS_URL=http://127.0.0.1:$p mono $exe "T 1" "a b" c "d  e" < /dev/null)
+# Input is an open pipe with no Enter coming, as in an unattended run: the send must still end.
+out=$(SIGNALS_URL=http://127.0.0.1:$p timeout 5 mono $exe "T 1" "a b" c "d  e" < <(sleep 10))
+rc=$?
 kill $stub
+check "unattended send ends" '[ $rc = 0 ]'
 check "send arrives" '[ "$(cat $tmp/signals.txt)" = "$(printf "T1\tab\tc\tde")" ]'
 check "send prints url" '[ "$out" = "url=http://127.0.0.1:$p/Comments/Setdata?title=T1&content1=ab&content2=c&content3=de" ]'
 
