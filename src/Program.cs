@@ -45,27 +45,27 @@ namespace CopyMT
                 orgPath = args[0];
 
             }
-            string dir1 = Path.GetDirectoryName(orgPath);
-            // Goes up two levels from dir1, the MQL4 or MQL5 folder, to reach the folder that
+            string mqlDir = Path.GetDirectoryName(orgPath);
+            // Goes up two levels from mqlDir, the MQL4 or MQL5 folder, to reach the folder that
             // holds every terminal instance, so the search below covers both versions.
-            string dirTerminal = Path.GetDirectoryName(Path.GetDirectoryName(dir1));
-            String MQL = "";
+            string dirTerminal = Path.GetDirectoryName(Path.GetDirectoryName(mqlDir));
+            String targetMql = "";
             String filename = "";
             // An MQL5 source copies parent.txt into MQL4 folders, and an MQL4 source copies
             // child.txt into MQL5 folders. Any other folder name leaves both empty, and the search
             // then matches nothing or nearly everything.
-            if (Path.GetFileName(dir1) == "MQL5") { MQL = "MQL4"; filename = "parent.txt"; }
-            if (Path.GetFileName(dir1) == "MQL4") { MQL = "MQL5"; filename = "child.txt"; }
+            if (Path.GetFileName(mqlDir) == "MQL5") { targetMql = "MQL4"; filename = "parent.txt"; }
+            if (Path.GetFileName(mqlDir) == "MQL4") { targetMql = "MQL5"; filename = "child.txt"; }
 
-            string[] parentfiles = Directory.GetFiles(orgPath, filename);
-            if (parentfiles.Length == 0) return;
-            int newParentRow = ReadFile(parentfiles[0]);
-            string[] dirs = Directory.GetDirectories(dirTerminal, MQL, System.IO.SearchOption.AllDirectories);
+            string[] sourceFiles = Directory.GetFiles(orgPath, filename);
+            if (sourceFiles.Length == 0) return;
+            int sourceLineCount = ReadFile(sourceFiles[0]);
+            string[] dirs = Directory.GetDirectories(dirTerminal, targetMql, SearchOption.AllDirectories);
             foreach (String d in dirs)
             {
 
                 if (!Directory.Exists(d + @"\Files")) { continue; }
-                Console.WriteLine(" Path " + MQL + " " + d + "  copy  " + filename);
+                Console.WriteLine(" Path " + targetMql + " " + d + "  copy  " + filename);
                 String desFile = d + @"\Files\" + filename;
                 if (File.Exists(desFile))
                 {
@@ -73,17 +73,17 @@ namespace CopyMT
                     // Files are compared only by line count. An unreadable target counts as -1, so
                     // it is always replaced, while a file with equal count but other content is
                     // kept.
-                    if (ReadFile(desFile) != newParentRow)
+                    if (ReadFile(desFile) != sourceLineCount)
                     {
                         // File.Copy without overwrite throws if the target exists, so the old file
                         // has to be deleted first.
                         File.Delete(desFile);
-                        File.Copy(parentfiles[0], desFile);
+                        File.Copy(sourceFiles[0], desFile);
                     }
 
                 }
                 else
-                {    File.Copy(parentfiles[0], desFile);   }
+                {    File.Copy(sourceFiles[0], desFile);   }
 
             }
 
