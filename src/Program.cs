@@ -59,7 +59,7 @@ namespace CopyMT
 
             string[] sourceFiles = Directory.GetFiles(orgPath, filename);
             if (sourceFiles.Length == 0) return;
-            int sourceLineCount = ReadFile(sourceFiles[0]);
+            int sourceLineCount = CountLines(sourceFiles[0]);
             string[] dirs = Directory.GetDirectories(dirTerminal, targetMql, SearchOption.AllDirectories);
             foreach (String d in dirs)
             {
@@ -73,7 +73,7 @@ namespace CopyMT
                     // Files are compared only by line count. An unreadable target counts as -1, so
                     // it is always replaced, while a file with equal count but other content is
                     // kept.
-                    if (ReadFile(desFile) != sourceLineCount)
+                    if (CountLines(desFile) != sourceLineCount)
                     {
                         // File.Copy without overwrite throws if the target exists, so the old file
                         // has to be deleted first.
@@ -88,20 +88,20 @@ namespace CopyMT
             }
 
         }
-        static int ReadFile(String path)
+        static int CountLines(String path)
         {
-            List<String> rs = new List<String>();
+            List<String> lines = new List<String>();
             try
             {
-                StreamReader _reader = new StreamReader(path);
-                String _dbData = _reader.ReadLine();
-                while (_dbData != null)
+                StreamReader reader = new StreamReader(path);
+                String line = reader.ReadLine();
+                while (line != null)
                 {
-                    rs.Add(_dbData);
-                    _dbData = _reader.ReadLine();
+                    lines.Add(line);
+                    line = reader.ReadLine();
 
                 }
-                _reader.Close();
+                reader.Close();
             }
             catch (Exception)
             {
@@ -109,7 +109,7 @@ namespace CopyMT
                 // readable file.
                 return -1;
             }
-            return rs.Count;
+            return lines.Count;
 
         }
         static async Task<String> SendData(String[] args)
