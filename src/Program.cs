@@ -116,11 +116,11 @@ namespace CopyMT
         {
             if (args.Length != 4) return "";
             // Spaces are stripped and each value is URL-encoded, so '&' or '=' stays in its field.
-            String para1 = args[0].Replace(" ", "");
-            String para2 = args[1].Replace(" ", "");
-            String para3 = args[2].Replace(" ", "");
-            String para4 = args[3].Replace(" ", "");
-            String url = (Environment.GetEnvironmentVariable("SIGNALS_URL") ?? "https://signals.example") + "/Comments/Setdata?title=" + Uri.EscapeDataString(para1) + "&content1=" + Uri.EscapeDataString(para2) + "&content2=" + Uri.EscapeDataString(para3) + "&content3=" + Uri.EscapeDataString(para4);
+            String title = args[0].Replace(" ", "");
+            String content1 = args[1].Replace(" ", "");
+            String content2 = args[2].Replace(" ", "");
+            String content3 = args[3].Replace(" ", "");
+            String url = (Environment.GetEnvironmentVariable("SIGNALS_URL") ?? "https://signals.example") + "/Comments/Setdata?title=" + Uri.EscapeDataString(title) + "&content1=" + Uri.EscapeDataString(content1) + "&content2=" + Uri.EscapeDataString(content2) + "&content3=" + Uri.EscapeDataString(content3);
             var handler = new HttpClientHandler();
             var httpClient = new HttpClient(handler);
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11
