@@ -121,8 +121,7 @@ namespace CopyMT
             String content2 = args[2].Replace(" ", "");
             String content3 = args[3].Replace(" ", "");
             String url = (Environment.GetEnvironmentVariable("SIGNALS_URL") ?? "https://signals.example") + "/Comments/Setdata?title=" + Uri.EscapeDataString(title) + "&content1=" + Uri.EscapeDataString(content1) + "&content2=" + Uri.EscapeDataString(content2) + "&content3=" + Uri.EscapeDataString(content3);
-            var handler = new HttpClientHandler();
-            var httpClient = new HttpClient(handler);
+            var httpClient = new HttpClient();
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11
             | SecurityProtocolType.Tls12;
 
